@@ -1,0 +1,7 @@
+namespace Scada.WebEngine.WebLogic
+{
+    public interface ISession
+    {
+        string SessionId { get; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace Scada.WebEngine.WebLogic
+{
+    internal delegate void ReloadDelegate();
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Scada.WebEngine.WebLogic
+{
+    [Flags]
+    public enum SystemFlags
+    {
+        Unset = 0,
+        Writable = 1
+    }
+}
