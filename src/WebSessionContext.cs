@@ -124,7 +124,7 @@ namespace Scada.WebEngine.WebLogic
                 new OpenUrlInNewContextFunction(this, controllerEventSink));
 
             // установка начального статуса
-            SystemFlags initialFlags = isWriteAllowed ? SystemFlags.IsControlAllowed : SystemFlags.None;
+            SystemFlags initialFlags = isWriteAllowed ? SystemFlags.Writable : SystemFlags.Unset;
             // This goes through SetSystemState. If Unloaded and these flags already equal the
             // field defaults, nothing changes and no controller is notified. Write permission
             // lives only in the flags, and later state changes pass the current flags on.

@@ -113,8 +113,8 @@ namespace Scada.WebEngine.WebLogic.Controllers
             CheckUserLevel(frameId, elementId, variableName);
 
             object value;
-            DataType dataType = _workspaceContext.GetVariableType(_project, typeMetadata).Datatype;
-            if (dataType == DataType.String)
+            SetPointDataType dataType = _workspaceContext.GetVariableType(_project, typeMetadata).Datatype;
+            if (dataType == SetPointDataType.String)
             {
                 value = strValue;
             }
