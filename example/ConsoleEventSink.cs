@@ -82,6 +82,7 @@ namespace Scada.WebEngine.Example
                 case null: return "null";
                 case string text: return text;
                 case ColorInstance color: return string.Format(CultureInfo.InvariantCulture, "{0} ({1})", color.Color, color.Opacity);
+                case ColumnInstance column: return column.Title;
                 case FontInstance font: return string.Format(CultureInfo.InvariantCulture, "{0} {1}", font.GetProperty<string>("FontFamily"), font.GetProperty<double>("FontSize"));
                 case IEventMessage message: return string.Format("{0} {1} {2}", message.TimeReceived, message.Variable, message.VisualText);
                 case PropertyObject propertyObject: return Id(propertyObject);

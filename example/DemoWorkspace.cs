@@ -56,7 +56,7 @@ namespace Scada.WebEngine.Example
                 Button("BT_Details", "GoDetails"),
                 Button("BT_Manual", "OpenManual"),
                 Button("BT_Startup", "RunStartup"),
-                Button("BT_Fill", "FillTank"));
+                Fill("BT_Fill", "FillTank", "Tank.Level"));
             AddScreen("Details", "F1", ScreenTypes.StandardWebScreen, "OpenDetailsHelp", "OpenDetailsLog",
                 NumericalValue("NV_Detail", "Tank.Level"),
                 NumericalValue("NV_Speed", "Pump.Speed"),
@@ -128,7 +128,7 @@ namespace Scada.WebEngine.Example
 
         private static ElementTemplate DynamicText(string elementId, string variableName)
         {
-            var element = new DynamicTextElementTemplate { ElementId = elementId, TextSource = TextSources.DynamicText, DynText = "@Normal", LimitColor = true, TextColor = Palette(0), TranslateText = true };
+            var element = new DynamicTextElementTemplate { ElementId = elementId, TextSource = TextSources.DynamicText, DynText = "@Normal", LimitColor = true, TextColor = Palette(0), TranslateText = true, IsSetValue = false };
             element.SetPropertyValue("DynEleVar", Binding(variableName));
             return element;
         }
@@ -140,7 +140,7 @@ namespace Scada.WebEngine.Example
         {
             var element = new RectangleElementTemplate { ElementId = elementId };
             SetAll(element, ("StartX", 100), ("StartY", 50), ("Angle", 0),
-                ("BackColor", Palette(1)), ("BackColor2", Lightened(1)), ("BorderColor", new ColorRefTemplate { Color = "#000000" }),
+                ("BackColor", Palette(1)), ("BackColor2", Lightened(1)), ("BorderColor", new ColorRefTemplate { PaletteIndex = 0, AutomaticColor = AutomaticColorTypes.Darken }),
                 ("XVarMin", 0d), ("XVarMax", 100d), ("XViewMin", 0d), ("XViewMax", 200d), ("XVar", Binding(variableName)),
                 ("YVarMin", 0d), ("YVarMax", 100d), ("YViewMin", 0d), ("YViewMax", -100d), ("YVar", Binding(variableName)),
                 ("TwistVarMin", 0d), ("TwistVarMax", 100d), ("TwistViewMin", 0d), ("TwistViewMax", 360d), ("TwistVar", Binding(variableName)),
@@ -164,6 +164,16 @@ namespace Scada.WebEngine.Example
         {
             var element = new ButtonElementTemplate { ElementId = elementId };
             SetAll(element, ("PasswordLevel", (ushort)0), ("DynEleFkt", new DynEleFktTemplate { ProjectFunction = functionName }));
+            return element;
+        }
+
+        /// <summary>
+        /// A button that writes the variable it shows, from password level 1 on.
+        /// </summary>
+        private static ElementTemplate Fill(string elementId, string functionName, string variableName)
+        {
+            var element = Button(elementId, functionName);
+            SetAll(element, ("PasswordLevel", (ushort)1), ("DynEleVar", Binding(variableName)));
             return element;
         }
 

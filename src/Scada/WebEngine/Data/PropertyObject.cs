@@ -106,6 +106,14 @@ namespace Scada.WebEngine.Data
         }
 
         /// <summary>
+        /// Declares a property with its first value and tells no one: a new object has no change to report.
+        /// </summary>
+        protected void DeclareProperty<T>(string propertyName, T value)
+        {
+            _properties[propertyName] = new SimpleValueProperty { Value = value };
+        }
+
+        /// <summary>
         /// Declares an empty list property, so that templates can fill it.
         /// </summary>
         protected void DeclareList(string propertyName)

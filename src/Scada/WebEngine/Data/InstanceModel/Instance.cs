@@ -80,17 +80,17 @@ namespace Scada.WebEngine.Data.InstanceModel
         protected ElementInstance(IPropertyObjectChangedHandler propertyObjectChangedHandler, params string[] propertyNames)
             : base(propertyObjectChangedHandler)
         {
-            SetPropertyValue<string>(nameof(ElementId), null);
-            SetPropertyValue(nameof(X), 0d);
-            SetPropertyValue(nameof(Y), 0d);
-            SetPropertyValue<object>("Width", null);
-            SetPropertyValue<object>("Height", null);
-            SetPropertyValue(nameof(IsVisible), true);
-            SetPropertyValue("IsEnabled", true);
-            State = ElementState.ReadOnlyNoAuthentication;
-            Flags = ElementFlags.None;
+            DeclareProperty<string>(nameof(ElementId), null);
+            DeclareProperty(nameof(X), 0d);
+            DeclareProperty(nameof(Y), 0d);
+            DeclareProperty<object>("Width", null);
+            DeclareProperty<object>("Height", null);
+            DeclareProperty(nameof(IsVisible), true);
+            DeclareProperty("IsEnabled", true);
+            DeclareProperty(nameof(State), ElementState.ReadOnlyNoAuthentication);
+            DeclareProperty(nameof(Flags), ElementFlags.None);
             foreach (var propertyName in propertyNames)
-                SetPropertyValue<object>(propertyName, null);
+                DeclareProperty<object>(propertyName, null);
         }
 
         public string ElementId => GetProperty<string>(nameof(ElementId), null);
@@ -123,10 +123,10 @@ namespace Scada.WebEngine.Data.InstanceModel
         public FontInstance(IPropertyObjectChangedHandler propertyObjectChangedHandler)
             : base(propertyObjectChangedHandler)
         {
-            SetPropertyValue<string>("FontFamily", null);
-            SetPropertyValue("FontSize", 0d);
-            SetPropertyValue("Bold", false);
-            SetPropertyValue("Italic", false);
+            DeclareProperty<string>("FontFamily", null);
+            DeclareProperty("FontSize", 0d);
+            DeclareProperty("Bold", false);
+            DeclareProperty("Italic", false);
         }
     }
 }

@@ -11,9 +11,9 @@ namespace Scada.WebEngine.Data.InstanceModel
         public ScreenInstance(IPropertyObjectChangedHandler propertyObjectChangedHandler)
             : base(propertyObjectChangedHandler)
         {
-            SetPropertyValue<string>("ScreenId", null);
-            Width = 0;
-            Height = 0;
+            DeclareProperty<string>("ScreenId", null);
+            DeclareProperty(nameof(Width), 0d);
+            DeclareProperty(nameof(Height), 0d);
             DeclareList("Elements");
         }
 
@@ -29,11 +29,11 @@ namespace Scada.WebEngine.Data.InstanceModel
         public FrameInstance(IPropertyObjectChangedHandler propertyObjectChangedHandler)
             : base(propertyObjectChangedHandler)
         {
-            SetPropertyValue<string>("FrameId", null);
-            SetPropertyValue(nameof(PosLeft), 0d);
-            SetPropertyValue(nameof(PosTop), 0d);
-            SetPropertyValue(nameof(PosRight), 0d);
-            SetPropertyValue(nameof(PosBottom), 0d);
+            DeclareProperty<string>("FrameId", null);
+            DeclareProperty(nameof(PosLeft), 0d);
+            DeclareProperty(nameof(PosTop), 0d);
+            DeclareProperty(nameof(PosRight), 0d);
+            DeclareProperty(nameof(PosBottom), 0d);
         }
 
         public double PosLeft => GetProperty(nameof(PosLeft), 0d);
@@ -81,7 +81,7 @@ namespace Scada.WebEngine.Data.InstanceModel
         public HtmlScreenFilterInstance(IPropertyObjectChangedHandler propertyObjectChangedHandler)
             : base(propertyObjectChangedHandler)
         {
-            URLBrowse = null;
+            DeclareProperty<string>(nameof(URLBrowse), null);
         }
 
         public string URLBrowse { get => GetProperty<string>(nameof(URLBrowse), null); set => SetPropertyValue(nameof(URLBrowse), value); }
@@ -95,19 +95,15 @@ namespace Scada.WebEngine.Data.InstanceModel
         public AmlCelScreenFilterInstance(IPropertyObjectChangedHandler propertyObjectChangedHandler)
             : base(propertyObjectChangedHandler)
         {
-            TimeFormat = QueryFilter.eTimeFormat.All;
-            StartTime = default(DateTime);
-            EndTime = default(DateTime);
-            VarNames = null;
-            VarIdentifications = null;
-            Groups = null;
-            Classes = null;
-            Areas = null;
-            Equipments = null;
-            OnlyActive = false;
-            OnlyCleared = false;
-            OnlyUnacknowledged = false;
-            Columns = null;
+            DeclareProperty(nameof(TimeFormat), QueryFilter.eTimeFormat.All);
+            DeclareProperty(nameof(StartTime), default(DateTime));
+            DeclareProperty(nameof(EndTime), default(DateTime));
+            foreach (var criterion in new[] { nameof(VarNames), nameof(VarIdentifications), nameof(Groups), nameof(Classes), nameof(Areas), nameof(Equipments) })
+                DeclareProperty<string[]>(criterion, null);
+            DeclareProperty(nameof(OnlyActive), false);
+            DeclareProperty(nameof(OnlyCleared), false);
+            DeclareProperty(nameof(OnlyUnacknowledged), false);
+            DeclareProperty<ColumnFilterInstance>(nameof(Columns), null);
         }
 
         public QueryFilter.eTimeFormat TimeFormat { get => GetProperty(nameof(TimeFormat), QueryFilter.eTimeFormat.All); set => SetPropertyValue(nameof(TimeFormat), value); }
@@ -133,10 +129,10 @@ namespace Scada.WebEngine.Data.InstanceModel
         public ColumnFilterInstance(IPropertyObjectChangedHandler propertyObjectChangedHandler)
             : base(propertyObjectChangedHandler)
         {
-            VisibleColumnHeader = string.Empty;
+            DeclareProperty(nameof(VisibleColumnHeader), string.Empty);
             foreach (var header in new[] { nameof(ComesHeader), nameof(GoesHeader), nameof(AcknowledgedHeader), nameof(VariableNameHeader),
                 nameof(ValueHeader), nameof(UnitHeader), nameof(VisualTextHeader), nameof(UserNameHeader), nameof(ComputerHeader), nameof(CommentHeader) })
-                SetPropertyValue<string>(header, null);
+                DeclareProperty<string>(header, null);
         }
 
         public string VisibleColumnHeader { get => GetProperty(nameof(VisibleColumnHeader), string.Empty); set => SetPropertyValue(nameof(VisibleColumnHeader), value); }
