@@ -84,6 +84,7 @@ namespace Scada.WebEngine.Example
             AddFunction("OpenDetailsHelp", new OpenUrlInNewContextFunctionTemplate { Url = "help/details.html" });
             AddFunction("OpenDetailsLog", new OpenUrlInNewContextFunctionTemplate { Url = "help/details-closed.html" });
             AddScript("StartupScript", "OpenManual;NightPalette");
+            AddScript("AUTOSTART_HTML_WEBCLIENT", string.Empty);
 
             var day = new ColorPalette { Name = "Day" };
             day.Colors.AddRange(new[] { "#3366CC", "#808080", "#FF0000", "#FFCC00", "#FFFFFF", "#EEEEEE" });

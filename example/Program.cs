@@ -7,8 +7,11 @@ using Scada.WebEngine.CryptShared;
 using Scada.WebEngine.Data.InstanceModel;
 using Scada.WebEngine.Example;
 using Scada.WebEngine.WebLogic;
+using NLog;
 
 // The web server's part: one session on the demo workspace, driven by one command per line.
+// What the session logs as a warning or error (an unknown palette, say) is printed too.
+LogManager.Setup().LoadConfiguration(builder => builder.ForLogger().FilterMinLevel(LogLevel.Warn).WriteToConsole("log: ${message}"));
 RuntimeApplication.AddUser("operator", "op123", 1);
 RuntimeApplication.AddUser("viewer", "view", 0);
 RuntimeApplication.Values["Tank.Level"] = 42.5;
