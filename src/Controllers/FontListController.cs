@@ -1,7 +1,5 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using NLog;
 using Scada.Common;
 using Scada.WebEngine.Data.InstanceModel;
 using Scada.WebEngine.Data.MetadataFormat;
@@ -24,32 +22,16 @@ namespace Scada.WebEngine.WebLogic.Controllers
     /// <summary>
     /// Keeps the current font list of the loaded project and makes the fonts of the elements.
     /// </summary>
-    internal class FontListController : IFontListController
+    internal class FontListController : ProjectItemSwitchController<FontList, IFontRegistry>, IFontListController
     {
-        private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
-
-        private readonly List<IFontRegistry> _registrationList = new List<IFontRegistry>();
-        private Project _project;
-        private FontList _currentFontList;
-
         internal FontListController(ITemplateModelContext workspaceContext)
+            : base(workspaceContext, "Font list")
         {
-            ArgumentValidation.Validate("workspaceContext", workspaceContext);
         }
 
         public void SwitchToFontList(string fontListName)
         {
-            ValidateProjectLoaded();
-            var fontList = _project.FontLists.FirstOrDefault(x => string.Compare(x.Name, fontListName, StringComparison.OrdinalIgnoreCase) == 0);
-            if (fontList == null)
-            {
-                Logger.Error("Font list '{0}' hasn't been found.", fontListName);
-                return;
-            }
-
-            _currentFontList = fontList;
-            foreach (var registry in _registrationList.ToArray())
-                registry.UpdateValue();
+            SwitchTo(fontListName);
         }
 
         /// <summary>
@@ -63,8 +45,8 @@ namespace Scada.WebEngine.WebLogic.Controllers
             FontBaseTemplate source = webFontElement;
             if (webFontElement is FontRefTemplate fontRef)
             {
-                source = _currentFontList != null && fontRef.FontIndex >= 0 && fontRef.FontIndex < _currentFontList.Fonts.Count
-                    ? _currentFontList.Fonts[fontRef.FontIndex]
+                source = Current != null && fontRef.FontIndex >= 0 && fontRef.FontIndex < Current.Fonts.Count
+                    ? Current.Fonts[fontRef.FontIndex]
                     : null;
             }
 
@@ -77,42 +59,8 @@ namespace Scada.WebEngine.WebLogic.Controllers
             return fontInstance;
         }
 
-        public void AddRegistry(IFontRegistry registry)
-        {
-            ArgumentValidation.Validate("registry", registry);
-            _registrationList.Add(registry);
-        }
-
-        public void RemoveRegistry(IFontRegistry registry)
-        {
-            ArgumentValidation.Validate("registry", registry);
-            _registrationList.Remove(registry);
-        }
-
-        public void OnProjectLoaded(Project project)
-        {
-            ArgumentValidation.Validate("project", project);
-            if (_project != null)
-                throw new NotUnloadedException();
-
-            _project = project;
-            _currentFontList = project.FontLists.FirstOrDefault();
-        }
-
-        public void OnProjectUnloading()
-        {
-            ValidateProjectLoaded();
-            _project = null;
-            _currentFontList = null;
-            _registrationList.Clear();
-        }
-
-        public void OnProjectUnloaded() { }
-
-        private void ValidateProjectLoaded()
-        {
-            if (_project == null)
-                throw new ProjectNotLoadedException();
-        }
+        protected override IEnumerable<FontList> GetItems(Project project) => project.FontLists;
+        protected override string GetName(FontList item) => item.Name;
+        protected override void UpdateRegistry(IFontRegistry registry) => registry.UpdateValue();
     }
 }

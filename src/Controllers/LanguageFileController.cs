@@ -1,8 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
-using NLog;
-using Scada.Common;
 using Scada.WebEngine.Data.InstanceModel;
 using Scada.WebEngine.Data.MetadataFormat;
 using Scada.WebEngine.Data.ScadaAPI;
@@ -33,32 +29,16 @@ namespace Scada.WebEngine.WebLogic.Controllers
     /// <summary>
     /// Keeps the current language file of the loaded project and translates the '@' keywords.
     /// </summary>
-    internal class LanguageFileController : ILanguageFileController
+    internal class LanguageFileController : ProjectItemSwitchController<LanguageFile, ILanguageFileRegistry>, ILanguageFileController
     {
-        private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
-
-        private readonly List<ILanguageFileRegistry> _registrationList = new List<ILanguageFileRegistry>();
-        private Project _project;
-        private LanguageFile _currentLanguageFile;
-
         internal LanguageFileController(ITemplateModelContext workspaceContext)
+            : base(workspaceContext, "Language file")
         {
-            ArgumentValidation.Validate("workspaceContext", workspaceContext);
         }
 
         public void SwitchToLanguageFile(string fileName)
         {
-            ValidateProjectLoaded();
-            var languageFile = _project.LanguageFiles.FirstOrDefault(x => string.Compare(x.FileName, fileName, StringComparison.OrdinalIgnoreCase) == 0);
-            if (languageFile == null)
-            {
-                Logger.Error("Language file '{0}' hasn't been found.", fileName);
-                return;
-            }
-
-            _currentLanguageFile = languageFile;
-            foreach (var registry in _registrationList.ToArray())
-                registry.UpdateValue();
+            SwitchTo(fileName);
         }
 
         /// <summary>
@@ -72,45 +52,17 @@ namespace Scada.WebEngine.WebLogic.Controllers
 
             var keyword = stringValue.Substring(1);
             string text;
-            stringValue = _currentLanguageFile != null && _currentLanguageFile.Texts.TryGetValue(keyword, out text) ? text : keyword;
+            stringValue = Current != null && Current.Texts.TryGetValue(keyword, out text) ? text : keyword;
             return true;
         }
 
-        public void AddRegistry(ILanguageFileRegistry registry)
-        {
-            ArgumentValidation.Validate("registry", registry);
-            _registrationList.Add(registry);
-        }
+        /// <summary>
+        /// No language file is current until one is switched to.
+        /// </summary>
+        protected override LanguageFile GetInitialItem(Project project) => null;
 
-        public void RemoveRegistry(ILanguageFileRegistry registry)
-        {
-            ArgumentValidation.Validate("registry", registry);
-            _registrationList.Remove(registry);
-        }
-
-        public void OnProjectLoaded(Project project)
-        {
-            ArgumentValidation.Validate("project", project);
-            if (_project != null)
-                throw new NotUnloadedException();
-
-            _project = project;
-        }
-
-        public void OnProjectUnloading()
-        {
-            ValidateProjectLoaded();
-            _project = null;
-            _currentLanguageFile = null;
-            _registrationList.Clear();
-        }
-
-        public void OnProjectUnloaded() { }
-
-        private void ValidateProjectLoaded()
-        {
-            if (_project == null)
-                throw new ProjectNotLoadedException();
-        }
+        protected override IEnumerable<LanguageFile> GetItems(Project project) => project.LanguageFiles;
+        protected override string GetName(LanguageFile item) => item.FileName;
+        protected override void UpdateRegistry(ILanguageFileRegistry registry) => registry.UpdateValue();
     }
 }
