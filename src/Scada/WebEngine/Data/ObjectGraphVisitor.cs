@@ -30,14 +30,14 @@ namespace Scada.WebEngine.Data
             parentObjectStack.Push(template);
             foreach (var property in ((PropertyObject)template).Properties)
             {
-                var value = property.Value is InstanceModel.ISimpleValueProperty simpleValue ? simpleValue.Value : property.Value;
+                var value = template.GetProperty<object>(property.Key);
                 if (value is ITemplate child)
                 {
                     Walk(parentObjectStack, child, VisitTemplate(parentObjectStack, property.Key, child, instance));
                 }
                 else if (value is List<object> list)
                 {
-                    foreach (var item in list.ToArray())
+                    foreach (var item in list)
                     {
                         if (item is ITemplate listChild)
                             Walk(parentObjectStack, listChild, VisitTemplate(parentObjectStack, property.Key, listChild, instance));

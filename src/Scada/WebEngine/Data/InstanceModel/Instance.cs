@@ -81,8 +81,8 @@ namespace Scada.WebEngine.Data.InstanceModel
             : base(propertyObjectChangedHandler)
         {
             DeclareProperty<string>(nameof(ElementId), null);
-            DeclareProperty(nameof(X), 0d);
-            DeclareProperty(nameof(Y), 0d);
+            DeclareProperty("X", 0d);
+            DeclareProperty("Y", 0d);
             DeclareProperty<object>("Width", null);
             DeclareProperty<object>("Height", null);
             DeclareProperty(nameof(IsVisible), true);
@@ -94,8 +94,6 @@ namespace Scada.WebEngine.Data.InstanceModel
         }
 
         public string ElementId => GetProperty<string>(nameof(ElementId), null);
-        public double X => GetProperty(nameof(X), 0d);
-        public double Y => GetProperty(nameof(Y), 0d);
         public bool IsVisible { get => GetProperty(nameof(IsVisible), true); set => SetPropertyValue(nameof(IsVisible), value); }
         public ElementState State { get => GetProperty(nameof(State), ElementState.ReadOnlyNoAuthentication); set => SetPropertyValue(nameof(State), value); }
         public ElementFlags Flags { get => GetProperty(nameof(Flags), ElementFlags.None); set => SetPropertyValue(nameof(Flags), value); }
