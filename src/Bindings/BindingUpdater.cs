@@ -17,8 +17,9 @@ namespace Scada.WebEngine.WebLogic.Bindings
             {
                 if (_invariantCultureInfo == null)
                 {
-                    _invariantCultureInfo = (CultureInfo)CultureInfo.InvariantCulture.Clone();
-                    _invariantCultureInfo.NumberFormat.NumberGroupSeparator = string.Empty;
+                    var cultureInfo = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+                    cultureInfo.NumberFormat.NumberGroupSeparator = string.Empty;
+                    _invariantCultureInfo = cultureInfo;
                 }
 
                 return _invariantCultureInfo;

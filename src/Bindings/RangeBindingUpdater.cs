@@ -55,9 +55,9 @@ namespace Scada.WebEngine.WebLogic.Bindings
 				return maxView;
 
 			// Linear map. Example: values 0..200 onto view 50..450 give scale 2, so value 50 maps
-			// to 150. Equal min and max with value equal to both divide by zero and give NaN.
+			// to 150. Equal min and max leave one value, which maps to minView.
 			var valueRange = maxValue - minValue;
-			var scaleFactor = (maxView - minView) / valueRange;
+			var scaleFactor = valueRange == 0 ? 0 : (maxView - minView) / valueRange;
 
 			return ((value - minValue) * scaleFactor) + minView;
 		}

@@ -47,7 +47,16 @@ namespace Scada.WebEngine.WebLogic.Controllers
             ValidateProjectLoaded();
 
             _registrationList.Add(registry);
-            Update();
+            try
+            {
+                Update();
+            }
+            catch
+            {
+                // A registry whose variables cannot be advised is not kept, so later updates do not fail on it.
+                _registrationList.Remove(registry);
+                throw;
+            }
 
             // update the control element about the current system state (changing the control element state)
             var state = DetermineSystemState(_currentSystemState, _currentSystemFlags);

@@ -42,8 +42,8 @@ namespace Scada.WebEngine.WebLogic.Registries
             _languageFileRegistry = languageFileRegistry;
 
             _screenTemplate = screenTemplate;
-            // A template or filter of another type becomes null here; UpdateFilterSettings
-            // dereferences both whenever a list control is registered.
+            // A template or filter of another type becomes null here; UpdateFilterSettings then
+            // leaves the columns, and the row colours, unset.
             _screenFilterTemplate = screenFilterTemplate as AmlCelScreenFilterTemplate;
             _screenType = screenType;
 
@@ -156,7 +156,7 @@ namespace Scada.WebEngine.WebLogic.Registries
         {
             foreach (var kvp in _registrationDictionary)
             {
-                if (kvp.Key == _validListControlId)
+                if (kvp.Key == _validListControlId && ScreenFilter != null)
                 {
                     var columnInstances = CreateColumns(kvp.Value.Item1.ElementId);
                     // Letters with no matching column are dropped, and a repeated letter repeats
@@ -169,8 +169,11 @@ namespace Scada.WebEngine.WebLogic.Registries
                     var elementInstance = kvp.Value.Item2;
                     elementInstance.SetPropertyArray("Columns", visibleColumnInstances.ToArray());
 
-                    _colorPaletteRegistry.Register(elementInstance, $"{nameof(_screenFilterTemplate.RowColor1)}", _screenFilterTemplate.RowColor1);
-                    _colorPaletteRegistry.Register(elementInstance, $"{nameof(_screenFilterTemplate.RowColor2)}", _screenFilterTemplate.RowColor2);
+                    if (_screenFilterTemplate != null)
+                    {
+                        _colorPaletteRegistry.Register(elementInstance, $"{nameof(_screenFilterTemplate.RowColor1)}", _screenFilterTemplate.RowColor1);
+                        _colorPaletteRegistry.Register(elementInstance, $"{nameof(_screenFilterTemplate.RowColor2)}", _screenFilterTemplate.RowColor2);
+                    }
 
                     // Titles of all columns are registered, hidden ones included, so they are
                     // already translated if the visible set changes.

@@ -40,10 +40,11 @@ namespace Scada.WebEngine.WebLogic.Tests
             RuntimeApplication.Events.Add(new RuntimeEvent { TimeReceivedDt = new DateTime(2026, 1, 1, 12, 0, 0), Variable = "Tank.Level", VisualText = "Set point changed" });
             RuntimeApplication.Events.Add(new RuntimeEvent { TimeReceivedDt = new DateTime(2026, 1, 1, 11, 0, 0), Variable = "Pump.Speed", VisualText = "Pump started" });
 
-            Session = new WebSessionContext(new DemoWorkspace(), new ConsoleEventSink(_output), "test", "localhost", isWriteAllowed);
+            Session = new WebSessionContext(Workspace, new ConsoleEventSink(_output), "test", "localhost", isWriteAllowed);
             ServerSalt = Session.Start(startupFunctionName);
         }
 
+        internal DemoWorkspace Workspace { get; } = new DemoWorkspace();
         internal WebSessionContext Session { get; }
         internal string ServerSalt { get; }
 

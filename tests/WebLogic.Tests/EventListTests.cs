@@ -56,6 +56,12 @@ namespace Scada.WebEngine.WebLogic.Tests
                 Assert.Empty(demo.Session.EventMessageController.SetEventMessagePage("Alarms", 0, 10, out totalCount));
                 Assert.Equal(0, totalCount);
                 Assert.Throws<DataSourceException>(() => demo.Session.EventMessageController.GetDataSourceFilter("Overview"));
+
+                // Opened without a filter, the list screen loads with an empty list.
+                demo.LogIn("operator", "op123");
+                demo.Session.ViewController.SwitchScreen("Alarms");
+                Assert.Contains("loaded Alarms: [LC_Alarms]", demo.Take());
+                Assert.Empty(demo.Session.EventMessageController.SetEventMessagePage("Alarms", 0, 10, out totalCount));
             }
         }
     }

@@ -1,5 +1,9 @@
+using System.Collections.Generic;
+using System.Linq;
 using Scada.Common;
 using Scada.WebEngine.APIRuntimeConnector;
+using Scada.WebEngine.Data.MetadataFormat;
+using Scada.WebEngine.Data.TemplateModel;
 using Scada.WebEngine.WebLogic.Controllers;
 using Scada.WebEngine.WebLogic.Registries;
 using Xunit;
@@ -27,6 +31,14 @@ namespace Scada.WebEngine.WebLogic.Tests
 
                 RuntimeApplication.ChangeProcessValue("Tank.Level", 97.0);
                 Assert.Contains("changed RC_Tank IsVisible = False", demo.Take());
+
+                // A range whose bounds are equal maps its one value onto the low view bound.
+                var overview = demo.Workspace.GetScreen(null, new ScreenMetadata { Name = "Overview" });
+                var tank = ((List<object>)overview.Properties["Elements"]).Cast<ElementTemplate>().Single(x => x.ElementId == "RC_Tank");
+                tank.SetPropertyValue("XVarMin", 50d);
+                tank.SetPropertyValue("XVarMax", 50d);
+                RuntimeApplication.ChangeProcessValue("Tank.Level", 50.0);
+                Assert.Contains("changed RC_Tank X = 100", demo.Take());
             }
         }
 

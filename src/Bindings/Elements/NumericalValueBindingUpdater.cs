@@ -47,8 +47,11 @@ namespace Scada.WebEngine.WebLogic.Bindings.Elements
                             }
                         }
 
-                        doubleValue = (doubleValue - rangeMin)/(range/100);
-                        setPointUnit = "%";
+                        if (range != 0)
+                        {
+                            doubleValue = (doubleValue - rangeMin)/(range/100);
+                            setPointUnit = "%";
+                        }
                     }
                     
                     if (elementTemplate.Absolute)
