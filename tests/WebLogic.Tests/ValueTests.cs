@@ -34,7 +34,7 @@ namespace Scada.WebEngine.WebLogic.Tests
 
                 // A range whose bounds are equal maps its one value onto the low view bound.
                 var overview = demo.Workspace.GetScreen(null, new ScreenMetadata { Name = "Overview" });
-                var tank = ((List<object>)overview.Properties["Elements"]).Cast<ElementTemplate>().Single(x => x.ElementId == "RC_Tank");
+                var tank = overview.GetProperty<List<object>>("Elements").Cast<ElementTemplate>().Single(x => x.ElementId == "RC_Tank");
                 tank.SetPropertyValue("XVarMin", 50d);
                 tank.SetPropertyValue("XVarMax", 50d);
                 RuntimeApplication.ChangeProcessValue("Tank.Level", 50.0);
