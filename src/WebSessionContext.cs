@@ -96,7 +96,7 @@ namespace Scada.WebEngine.WebLogic
             // регистрация функций, вызываемых из контроллера вычислительных функций (ФПФ)
             _functionExecutionController.AddFunction(
                 FunctionTemplateTypes.OpenScreenFilter, // смена экрана
-                new SceenSwitchFunction(_viewController.SwitchScreen));
+                new ScreenSwitchFunction(_viewController.SwitchScreen));
             _functionExecutionController.AddFunction(
                 FunctionTemplateTypes.CloseFrameFilter, // закрытие кадра
                 new CloseFrameFunction(_viewController.CloseFramesByName));

@@ -56,7 +56,7 @@ namespace Scada.WebEngine.WebLogic.Bindings
                 "TextColorVariable", new LimitColorBindingUpdater("TextColor", null, null)
             },
             {
-                "VisVariable",new VisiblityBindingUpdater("IsVisible","IsSystemVisible","VisibilityFrom","VisibilityTo","VisibilityFromLimit" )
+                "VisVariable",new VisibilityBindingUpdater("IsVisible","IsSystemVisible","VisibilityFrom","VisibilityTo","VisibilityFromLimit" )
             },
             {
                 "BlinkVar",new FlashingBindingUpdater("Blinking", "UseBlinkColor", "BlinkingBackColor")

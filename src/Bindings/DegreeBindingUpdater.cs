@@ -7,8 +7,8 @@ namespace Scada.WebEngine.WebLogic.Bindings
     {
         private readonly string _valuePropertyName;
 
-        public DegreeBindingUpdater(string valuePropertyName, string minValueProperyName, string maxValuePropertyName, string minPercentagePropertyName, string maxPercentagePropertyName, int executionOrderNumber)
-            : base(minValueProperyName, maxValuePropertyName, minPercentagePropertyName, maxPercentagePropertyName,executionOrderNumber)
+        public DegreeBindingUpdater(string valuePropertyName, string minValuePropertyName, string maxValuePropertyName, string minDegreePropertyName, string maxDegreePropertyName, int executionOrderNumber)
+            : base(minValuePropertyName, maxValuePropertyName, minDegreePropertyName, maxDegreePropertyName, executionOrderNumber)
         {
             ArgumentValidation.ValidateString("valuePropertyName", valuePropertyName);
             _valuePropertyName = valuePropertyName;

@@ -10,8 +10,8 @@ namespace Scada.WebEngine.WebLogic.Bindings
         private readonly string _startCoordinatePropertyName;
         private readonly string _valuePropertyName;
 
-        internal PercentageBindingUpdater(string valuePropertyName, string alignmentPropertyName, string startCoordinatePropertyName, string coordinatePropertyName, string minValueProperyName, string maxValuePropertyName, string minPercentagePropertyName, string maxPercentagePropertyName, int executionOrderNumber)
-            : base(minValueProperyName, maxValuePropertyName, minPercentagePropertyName, maxPercentagePropertyName, executionOrderNumber)
+        internal PercentageBindingUpdater(string valuePropertyName, string alignmentPropertyName, string startCoordinatePropertyName, string coordinatePropertyName, string minValuePropertyName, string maxValuePropertyName, string minPercentagePropertyName, string maxPercentagePropertyName, int executionOrderNumber)
+            : base(minValuePropertyName, maxValuePropertyName, minPercentagePropertyName, maxPercentagePropertyName, executionOrderNumber)
         {
             ArgumentValidation.ValidateString("valuePropertyName", valuePropertyName);
             ArgumentValidation.ValidateString("alignmentPropertyName", alignmentPropertyName);

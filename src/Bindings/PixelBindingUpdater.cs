@@ -9,8 +9,8 @@ namespace Scada.WebEngine.WebLogic.Bindings
         private readonly string _startValuePropertyName;
         private readonly string _valuePropertyName;
 
-        public PixelBindingUpdater(string valuePropertyName, string startValuePropertyName, string minValueProperyName, string maxValuePropertyName, string minPixelPropertyName, string maxPixelPropertyName, int executionOrderNumber)
-            : base(minValueProperyName, maxValuePropertyName, minPixelPropertyName, maxPixelPropertyName, executionOrderNumber)
+        public PixelBindingUpdater(string valuePropertyName, string startValuePropertyName, string minValuePropertyName, string maxValuePropertyName, string minPixelPropertyName, string maxPixelPropertyName, int executionOrderNumber)
+            : base(minValuePropertyName, maxValuePropertyName, minPixelPropertyName, maxPixelPropertyName, executionOrderNumber)
         {
             ArgumentValidation.ValidateString("valuePropertyName", valuePropertyName);
             ArgumentValidation.ValidateString("startValuePropertyName", startValuePropertyName);

@@ -17,14 +17,14 @@ namespace Scada.WebEngine.WebLogic.Bindings
 		private readonly string _minValuePropertyName;
 		private readonly string _minViewPropertyName;
 
-		protected RangeBindingUpdater(string minValueProperyName, string maxValuePropertyName, string minViewPropertyName, string maxViewPropertyName, int executionOrderNumber)
+		protected RangeBindingUpdater(string minValuePropertyName, string maxValuePropertyName, string minViewPropertyName, string maxViewPropertyName, int executionOrderNumber)
 		{
-			ArgumentValidation.ValidateString(nameof(minValueProperyName), minValueProperyName);
+			ArgumentValidation.ValidateString(nameof(minValuePropertyName), minValuePropertyName);
 			ArgumentValidation.ValidateString(nameof(maxValuePropertyName), maxValuePropertyName);
 			ArgumentValidation.ValidateString(nameof(minViewPropertyName), minViewPropertyName);
 			ArgumentValidation.ValidateString(nameof(maxViewPropertyName), maxViewPropertyName);
 
-			_minValuePropertyName = minValueProperyName;
+			_minValuePropertyName = minValuePropertyName;
 			_maxValuePropertyName = maxValuePropertyName;
 			_minViewPropertyName = minViewPropertyName;
 			_maxViewPropertyName = maxViewPropertyName;

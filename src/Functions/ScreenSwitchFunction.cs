@@ -13,14 +13,14 @@ namespace Scada.WebEngine.WebLogic.Functions
     /// <summary>
     /// Represents a function that switches to a defined screen.
     /// </summary>
-    internal class SceenSwitchFunction : FunctionBase
+    internal class ScreenSwitchFunction : FunctionBase
     {
         private readonly SwitchScreenDelegate _switchDelegate;
 
         /// <summary>
         /// The delegate is required here, unlike in the other switch functions, which accept null.
         /// </summary>
-        public SceenSwitchFunction(SwitchScreenDelegate switchScreenDelegate)
+        public ScreenSwitchFunction(SwitchScreenDelegate switchScreenDelegate)
         {
             ArgumentValidation.Validate("switchScreenDelegate", switchScreenDelegate);
 

@@ -3,24 +3,24 @@ using Scada.Common;
 
 namespace Scada.WebEngine.WebLogic.Bindings
 {
-    internal class VisiblityBindingUpdater : BindingUpdater
+    internal class VisibilityBindingUpdater : BindingUpdater
     {
         private readonly string _visibilityFromLimitPropertyName;
         private readonly string _visibilityFromPropertyName;
         private readonly string _visibilityToPropertyName;
-        private readonly string _visiblityPropertyName;
-        private readonly string _visiblityDefaultPropertyName;
+        private readonly string _visibilityPropertyName;
+        private readonly string _visibilityDefaultPropertyName;
 
-        internal VisiblityBindingUpdater(string visiblityPropertyName, string visiblityDefaultPropertyName, string visibilityFromPropertyName, string visibilityToPropertyName, string visibilityFromLimitPropertyName)
+        internal VisibilityBindingUpdater(string visibilityPropertyName, string visibilityDefaultPropertyName, string visibilityFromPropertyName, string visibilityToPropertyName, string visibilityFromLimitPropertyName)
         {
-            ArgumentValidation.ValidateString("visiblityPropertyName", visiblityPropertyName);
-            ArgumentValidation.ValidateString("visiblityDefaultPropertyName", visiblityDefaultPropertyName);
+            ArgumentValidation.ValidateString("visibilityPropertyName", visibilityPropertyName);
+            ArgumentValidation.ValidateString("visibilityDefaultPropertyName", visibilityDefaultPropertyName);
             ArgumentValidation.ValidateString("visibilityFromPropertyName", visibilityFromPropertyName);
             ArgumentValidation.ValidateString("visibilityToPropertyName", visibilityToPropertyName);
             ArgumentValidation.ValidateString("visibilityFromLimitPropertyName", visibilityFromLimitPropertyName);
 
-            _visiblityPropertyName = visiblityPropertyName;
-            _visiblityDefaultPropertyName = visiblityDefaultPropertyName;
+            _visibilityPropertyName = visibilityPropertyName;
+            _visibilityDefaultPropertyName = visibilityDefaultPropertyName;
             _visibilityFromPropertyName = visibilityFromPropertyName;
             _visibilityToPropertyName = visibilityToPropertyName;
             _visibilityFromLimitPropertyName = visibilityFromLimitPropertyName;
@@ -32,11 +32,11 @@ namespace Scada.WebEngine.WebLogic.Bindings
 
             if (updateArguments.Variable.Value == null)
             {
-                updateArguments.SetValue(_visiblityPropertyName, true);
+                updateArguments.SetValue(_visibilityPropertyName, true);
                 return;
             }
 
-            if (!updateArguments.ElementTemplate.GetProperty<bool>(_visiblityDefaultPropertyName))
+            if (!updateArguments.ElementTemplate.GetProperty<bool>(_visibilityDefaultPropertyName))
             {
                 return;
             }
@@ -48,7 +48,7 @@ namespace Scada.WebEngine.WebLogic.Bindings
             }
             catch (Exception)
             {
-                updateArguments.SetValue(_visiblityPropertyName, true);
+                updateArguments.SetValue(_visibilityPropertyName, true);
                 return;
             }
             if (updateArguments.ElementTemplate.GetProperty<bool>(_visibilityFromLimitPropertyName))
@@ -57,22 +57,22 @@ namespace Scada.WebEngine.WebLogic.Bindings
                 var limit = BindingUpdater.CalculateLimit(updateArguments.Variable, updateArguments.VariableTemplate);
                 if (limit != null)
                 {
-                    updateArguments.SetValue(_visiblityPropertyName, !limit.Invisible);
+                    updateArguments.SetValue(_visibilityPropertyName, !limit.Invisible);
                     return;
                 }
 
-                updateArguments.SetValue(_visiblityPropertyName, true);
+                updateArguments.SetValue(_visibilityPropertyName, true);
                 return;
             }
 
             var visibilityFromValue = updateArguments.ElementTemplate.GetProperty<double>(_visibilityFromPropertyName);
-            var visiblityToValue = updateArguments.ElementTemplate.GetProperty<double>(_visibilityToPropertyName);
+            var visibilityToValue = updateArguments.ElementTemplate.GetProperty<double>(_visibilityToPropertyName);
 
-            var minvalue = Math.Min(visibilityFromValue, visiblityToValue);
-            var maxvalue = Math.Max(visibilityFromValue, visiblityToValue);
+            var minvalue = Math.Min(visibilityFromValue, visibilityToValue);
+            var maxvalue = Math.Max(visibilityFromValue, visibilityToValue);
 
             bool elementvisible = (variablevalue >= minvalue && variablevalue <= maxvalue);
-            updateArguments.SetValue(_visiblityPropertyName, elementvisible);
+            updateArguments.SetValue(_visibilityPropertyName, elementvisible);
         }
     }
 }
