@@ -36,7 +36,7 @@ namespace Scada.WebEngine.WebLogic
         /// <summary>
         /// Object for multithreading access's synchronization
         /// </summary>
-        private readonly object _synObject = new object();
+        private readonly object _syncObject = new object();
 
         private IRuntimeApplication _application;
         private Project _project;
@@ -434,7 +434,7 @@ namespace Scada.WebEngine.WebLogic
             // are skipped.
             try
             {
-                lock (_synObject)
+                lock (_syncObject)
                 {
                     // выход из учетной записи
                     LogOut();

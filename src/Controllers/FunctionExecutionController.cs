@@ -17,7 +17,7 @@ namespace Scada.WebEngine.WebLogic.Controllers
     {
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 
-        private readonly Dictionary<FunctionTemplateTypes, FunctionBase> _functionTypeList;
+        private readonly Dictionary<FunctionTemplateTypes, FunctionBase> _functionTypeDictionary;
         private readonly List<IFunctionRegistry> _registrationList;
         private readonly ITemplateModelContext _workspaceContext;
 
@@ -30,7 +30,7 @@ namespace Scada.WebEngine.WebLogic.Controllers
             ArgumentValidation.Validate("workspaceContext", workspaceContext);
 
             _workspaceContext = workspaceContext;
-            _functionTypeList = new Dictionary<FunctionTemplateTypes, FunctionBase>();
+            _functionTypeDictionary = new Dictionary<FunctionTemplateTypes, FunctionBase>();
             _registrationList = new List<IFunctionRegistry>();
         }
 
@@ -64,7 +64,7 @@ namespace Scada.WebEngine.WebLogic.Controllers
                 return null;
             }
 
-            return _functionTypeList[templateFunction.TypeID].GetPrecondition(frameId, elementId, templateFunction);
+            return _functionTypeDictionary[templateFunction.TypeID].GetPrecondition(frameId, elementId, templateFunction);
         }
 
         public ExecutionPrecondition GetScriptPrecondition(string frameId, string elementId, string scriptName)
@@ -229,13 +229,13 @@ namespace Scada.WebEngine.WebLogic.Controllers
         {
             ArgumentValidation.Validate("functionBase", functionBase);
 
-            if (_functionTypeList.ContainsKey(functionType))
+            if (_functionTypeDictionary.ContainsKey(functionType))
             {
                 throw new InvalidOperationException(
                     string.Format("Function Type '{0}' is already associated to the controller.", functionType));
             }
 
-            _functionTypeList.Add(functionType, functionBase);
+            _functionTypeDictionary.Add(functionType, functionBase);
         }
 
         private void ValidateProjectLoaded()
@@ -272,7 +272,7 @@ namespace Scada.WebEngine.WebLogic.Controllers
                 throw new AuthorizationFailedException(Resources.WebLogic_Exception_AuthorizationFailed);
             }
 
-            _functionTypeList[templateFunction.TypeID].Execute(frameId, elementId, templateFunction, executeFunctionResultValue);
+            _functionTypeDictionary[templateFunction.TypeID].Execute(frameId, elementId, templateFunction, executeFunctionResultValue);
         }
 
         private bool CheckUserLevel(string frameId, string elementId, string functionName)
@@ -329,7 +329,7 @@ namespace Scada.WebEngine.WebLogic.Controllers
             }
 
             functionTemplate = _workspaceContext.GetFunction(_project, functionMetadata);
-            if (!_functionTypeList.ContainsKey(functionTemplate.TypeID))
+            if (!_functionTypeDictionary.ContainsKey(functionTemplate.TypeID))
             {
                 Logger.Warn("Function '{0}' (Type: '{1}') is not supported.", functionName, functionTemplate.TypeID);
                 return false;

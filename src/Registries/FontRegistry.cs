@@ -15,14 +15,14 @@ namespace Scada.WebEngine.WebLogic.Registries
     internal class FontRegistry : IFontRegistry
     {
         private readonly IFontListController _fontListController;
-        private readonly List<Tuple<FontRefTemplate, Instance, string>> _registrationDictionary;
+        private readonly List<Tuple<FontRefTemplate, Instance, string>> _registrationList;
 
         internal FontRegistry(IFontListController fontListController)
         {
             ArgumentValidation.Validate(nameof(fontListController), fontListController);
             _fontListController = fontListController;
 
-            _registrationDictionary = new List<Tuple<FontRefTemplate, Instance, string>>();
+            _registrationList = new List<Tuple<FontRefTemplate, Instance, string>>();
         }
 
         public void Register(FontBaseTemplate webFontElement, Instance elementInstance, string propertyName = nameof(Instance.Font))
@@ -39,7 +39,7 @@ namespace Scada.WebEngine.WebLogic.Registries
             {
                 // Entries are never removed or deduplicated, so registering the same element twice
                 // updates it twice.
-                _registrationDictionary.Add(new Tuple<FontRefTemplate, Instance, string>((FontRefTemplate)webFontElement, elementInstance, propertyName));
+                _registrationList.Add(new Tuple<FontRefTemplate, Instance, string>((FontRefTemplate)webFontElement, elementInstance, propertyName));
             }
         }
 
@@ -48,7 +48,7 @@ namespace Scada.WebEngine.WebLogic.Registries
         /// </summary>
         public void UpdateValue()
         {
-            foreach (var registrationTuple in _registrationDictionary)
+            foreach (var registrationTuple in _registrationList)
             {
                 var fontInstance = _fontListController.GetFont(registrationTuple.Item1);
                 registrationTuple.Item2.SetPropertyValue(registrationTuple.Item3, fontInstance);

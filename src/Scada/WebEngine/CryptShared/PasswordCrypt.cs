@@ -60,11 +60,11 @@ namespace Scada.WebEngine.CryptShared
                 aes.Mode = CipherMode.CBC;
                 aes.Padding = PaddingMode.PKCS7;
                 var plainTextBytes = Encoding.Unicode.GetBytes(password);
-                byte[] temp = aes.CreateEncryptor().TransformFinalBlock(plainTextBytes, 0, plainTextBytes.Length);
+                byte[] encryptedBytes = aes.CreateEncryptor().TransformFinalBlock(plainTextBytes, 0, plainTextBytes.Length);
 
-                var hex = new StringBuilder(temp.Length * 2);
+                var hex = new StringBuilder(encryptedBytes.Length * 2);
 
-                foreach (byte b in temp)
+                foreach (byte b in encryptedBytes)
                     hex.AppendFormat("{0:x2}", b);
 
                 return hex.ToString();
