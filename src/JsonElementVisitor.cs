@@ -523,8 +523,7 @@ namespace Scada.WebEngine.WebLogic
                 return base.VisitVarBindingTemplate(parentObjectStack, propertyName, bindingElement, parameter);
             }
 
-            VariableTemplate var;
-            if (!_variableController.TryGetVariableTemplate(screenProjectVarName, out var))
+            if (!_variableController.TryGetVariableTemplate(screenProjectVarName, out _))
             {
                 // Unknown process values hide the element instead of failing the page build; no
                 // updater is registered, so the element never receives values for this binding.

@@ -47,9 +47,9 @@ namespace Scada.WebEngine.WebLogic.Bindings
         protected static LimitTemplate CalculateLimit(IVariable variable, VariableTemplate variableElement)
         {
             double variableValue;
-            if (variable.Value is string)
+            if (variable.Value is string text)
             {
-                if (!double.TryParse((string)variable.Value, out variableValue)) return null;
+                if (!double.TryParse(text, out variableValue)) return null;
             }
             else
             {

@@ -29,8 +29,7 @@ namespace Scada.WebEngine.WebLogic.Bindings
 
         public int GetSumOfValue(string propertyName)
         {
-            int sum = _deltaValues[propertyName].Sum(x => x.Value);
-            return sum;
+            return _deltaValues[propertyName].Sum(x => x.Value);
         }
     }
 }

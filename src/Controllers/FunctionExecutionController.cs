@@ -36,9 +36,7 @@ namespace Scada.WebEngine.WebLogic.Controllers
 
         public bool IsFunctionExisting(string functionName)
         {
-            FunctionTemplate tempFunction;
-
-            return TryFindFunctionByName(functionName, out tempFunction);
+            return TryFindFunctionByName(functionName, out _);
         }
 
         /// <inheritdoc />

@@ -321,9 +321,7 @@ namespace Scada.WebEngine.WebLogic.Controllers
             HashSet<string> currentVariableList = new HashSet<string>();
             foreach (string variableName in registeredVariables)
             {
-                VariableTemplate variableTemplateDummy;
-
-                if (!TryGetVariableTemplate(variableName, out variableTemplateDummy))
+                if (!TryGetVariableTemplate(variableName, out _))
                 {
                     throw new MissingMetadataException(
                         string.Format(
@@ -357,17 +355,15 @@ namespace Scada.WebEngine.WebLogic.Controllers
                 _variableValueCache.Keys.Except(_advisedVariables);
             foreach (string deprecatedVariable in deprecatedVariables)
             {
-                object tempOldObject;
-                _variableValueCache.TryRemove(deprecatedVariable, out tempOldObject);
+                _variableValueCache.TryRemove(deprecatedVariable, out _);
             }
         }
 
         private void SetAllAdvisedVariablesToNull(IEnumerable<string> advisedVariables)
         {
-            foreach (var variable in advisedVariables)
+            foreach (var variableName in advisedVariables)
             {
-                string variableName = variable;
-                UpdateSingleVariable(new Variable(variableName, null, 0, new DateTime(0)));
+                UpdateSingleVariable(new Variable(variableName, null, 0, DateTime.MinValue));
             }
         }
 
@@ -429,7 +425,7 @@ namespace Scada.WebEngine.WebLogic.Controllers
         private static Tuple<ElementState, ElementFlags> DetermineSystemState(SystemState systemState, SystemFlags systemFlags)
         {
             ElementState state = ElementState.ReadOnlyNoAuthentication; // default state
-            ElementFlags flags = 0; // default flags
+            ElementFlags flags = ElementFlags.None; // default flags
 
             // update the control element about the system state
             if (systemState == SystemState.Authenticated)

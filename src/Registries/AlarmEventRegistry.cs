@@ -41,7 +41,7 @@ namespace Scada.WebEngine.WebLogic.Registries
             // The time window is chosen by the screen filter's time format; a format outside the
             // three cases leaves the query filter's time settings untouched.
             var queryFilter = new QueryFilter();
-            switch((QueryFilter.eTimeFormat)ScreenFilter.TimeFormat)
+            switch(ScreenFilter.TimeFormat)
             {
                 case QueryFilter.eTimeFormat.Absolute:
                     queryFilter.SetTimeAbsolute(ScreenFilter.StartTime,ScreenFilter.EndTime);

@@ -171,8 +171,8 @@ namespace Scada.WebEngine.WebLogic.Registries
 
                     if (_screenFilterTemplate != null)
                     {
-                        _colorPaletteRegistry.Register(elementInstance, $"{nameof(_screenFilterTemplate.RowColor1)}", _screenFilterTemplate.RowColor1);
-                        _colorPaletteRegistry.Register(elementInstance, $"{nameof(_screenFilterTemplate.RowColor2)}", _screenFilterTemplate.RowColor2);
+                        _colorPaletteRegistry.Register(elementInstance, nameof(_screenFilterTemplate.RowColor1), _screenFilterTemplate.RowColor1);
+                        _colorPaletteRegistry.Register(elementInstance, nameof(_screenFilterTemplate.RowColor2), _screenFilterTemplate.RowColor2);
                     }
 
                     // Titles of all columns are registered, hidden ones included, so they are

@@ -35,11 +35,11 @@ namespace Scada.WebEngine.WebLogic.Registries
             var fontInstance = _fontListController.GetFont(webFontElement);
             elementInstance.SetPropertyValue(propertyName, fontInstance);
 
-            if (webFontElement is FontRefTemplate)
+            if (webFontElement is FontRefTemplate fontRefTemplate)
             {
                 // Entries are never removed or deduplicated, so registering the same element twice
                 // updates it twice.
-                _registrationList.Add(new Tuple<FontRefTemplate, Instance, string>((FontRefTemplate)webFontElement, elementInstance, propertyName));
+                _registrationList.Add(new Tuple<FontRefTemplate, Instance, string>(fontRefTemplate, elementInstance, propertyName));
             }
         }
 
