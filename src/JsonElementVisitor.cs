@@ -470,7 +470,7 @@ namespace Scada.WebEngine.WebLogic
         }
 
         /// <summary>
-        /// Visits the instance of <see cref="VarBinding"/> class
+        /// Visits the instance of <see cref="VarBindingTemplate"/> class
         /// </summary>
         public override IInstance VisitVarBindingTemplate(Stack<ITemplate> parentObjectStack, string propertyName,
             VarBindingTemplate bindingElement, IInstance parameter)

@@ -18,10 +18,6 @@ namespace Scada.WebEngine.WebLogic.Controllers
     /// </summary>
     internal class EventMessageController : IEventMessageController, IApiController, ISystemStateController
     {
-        /// <summary>
-        /// Keeps one event-message registry per valid screen and replays the latest API and system
-        /// state into each one.
-        /// </summary>
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 
         private readonly ISession _session;
@@ -34,6 +30,10 @@ namespace Scada.WebEngine.WebLogic.Controllers
         private IRuntimeApplication _application;
         private SystemState _currentSystemState;
         private SystemFlags _currentSystemFlags;
+        /// <summary>
+        /// Keeps one event-message registry per valid screen and replays the latest API and system
+        /// state into each one.
+        /// </summary>
         private readonly List<IEventMessageRegistry> _registrationList;
 
         internal EventMessageController(ISession session, IControllerEventSink controllerBaseEventSink)

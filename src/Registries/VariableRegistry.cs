@@ -18,17 +18,17 @@ namespace Scada.WebEngine.WebLogic.Registries
     /// </summary>
     internal class VariableRegistry : IVariableRegistry
     {
+        private readonly IColorPaletteRegistry _colorPaletteRegistry;
+        private readonly ILanguageFileRegistry _languageFileRegistry;
         /// <summary>
         /// Each variable name maps to the element instances it drives, and each instance to its
         /// updaters; one instance can appear under several variable names.
         /// </summary>
-        private readonly IColorPaletteRegistry _colorPaletteRegistry;
-        private readonly ILanguageFileRegistry _languageFileRegistry;
+        private readonly Dictionary<string, Dictionary<IElementInstance, List<IBindingUpdater>>> _registrationDictionary;
         /// <summary>
         /// Keyed by element id, not instance: all instances of one template element share the same
         /// template, update cache and binding list.
         /// </summary>
-        private readonly Dictionary<string, Dictionary<IElementInstance, List<IBindingUpdater>>> _registrationDictionary;
         private readonly Dictionary<string, Tuple<ElementTemplate, IUpdateCache, List<Tuple<string, IBindingUpdater>>>> _elementMappingDictionary;
 
         internal VariableRegistry(IColorPaletteRegistry colorPaletteRegistry, ILanguageFileRegistry languageFileRegistry, string frameId)
